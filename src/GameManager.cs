@@ -104,9 +104,9 @@ public class GameManager : MonoBehaviour
 
 	public virtual void Update ()
 	{
-		if (Input.GetKey (KeyCode.Escape)) {
-			// A held back key fires every frame; ignoring presses within 0.1 s keeps one press
-			// from pausing and then quitting.
+		if (Input.GetKeyDown (KeyCode.Escape)) {
+			// Only a new press counts, so a held back key doesn't go on to quit; ignoring presses
+			// within 0.1 s keeps a quick double press from pausing and then quitting.
 			if (Time.realtimeSinceStartup - backButtonPressStartTime < 0.1f) {
 				return;
 			}

@@ -75,6 +75,7 @@ namespace UnityEngine
 			}
 			destroyed.Clear ();
 			Input.touches.Clear ();
+			(Input.lastKeys, Input.keys) = (Input.keys, Input.lastKeys);
 			Input.keys.Clear ();
 		}
 
@@ -439,11 +440,13 @@ namespace UnityEngine
 	{
 		public static List<Touch> touches = new List<Touch> ();
 		public static HashSet<KeyCode> keys = new HashSet<KeyCode> ();
+		internal static HashSet<KeyCode> lastKeys = new HashSet<KeyCode> ();
 		public static int touchCount => touches.Count;
 
 		public static Touch GetTouch (int index) => touches[index];
 
-		public static bool GetKey (KeyCode key) => keys.Contains (key);
+		/// <summary>Held in this frame and not in the last.</summary>
+		public static bool GetKeyDown (KeyCode key) => keys.Contains (key) && !lastKeys.Contains (key);
 	}
 
 	public static class Time

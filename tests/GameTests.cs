@@ -177,7 +177,17 @@ public class GameTests : GameTest
 			Host.Do ("tap 540 1400");
 		}
 		Host.Do ("wait 0.2");
+		// A back key held for half a second pauses, and only pauses.
+		for (int frame = 0; frame < 30; frame++) {
+			Input.keys.Add (KeyCode.Escape);
+			Engine.Frame ();
+		}
+		Assert.False (Application.quitRequested);
+		Assert.Equal ("Tap here\nto resume", Drawn.Last ());
+		Host.Do ("tap 540 1400");
+		Host.Do ("wait 0.2");
 		Host.Do ("back");
+		Host.Do ("wait 0.02");
 		Host.Do ("back");
 		Assert.False (Application.quitRequested);
 		Host.Do ("wait 0.1");
