@@ -21,8 +21,8 @@ public class Destroyer : MonoBehaviour
 	/// </summary>
 	public virtual void OnTriggerEnter2D (Collider2D other)
 	{
-		if (((Component)other.collider2D).gameObject.tag == "Block") {
-			Object.Destroy (((Component)other.collider2D).gameObject);
+		if (other.collider2D.gameObject.tag == "Block") {
+			Object.Destroy (other.collider2D.gameObject);
 		}
 	}
 }

@@ -65,7 +65,7 @@ public class GameManager : MonoBehaviour
 	{
 		// Height over width; a 1920x1080 portrait screen gives about 1.78, so no adjustment, while
 		// 4:3 (1.33) gets the largest shift of 10.
-		screenRatio = float.Parse (Screen.height.ToString ()) / float.Parse (Screen.width.ToString ());
+		screenRatio = (float)Screen.height / Screen.width;
 		if (screenRatio > 1.5f) {
 			pixelAdjustment = 0;
 		} else if (screenRatio > 1.35f) {
@@ -95,8 +95,8 @@ public class GameManager : MonoBehaviour
 		isStarted = false;
 		music1AudioSource = (AudioSource)gameMusic1.GetComponent (typeof(AudioSource));
 		music2AudioSource = (AudioSource)gameMusic2.GetComponent (typeof(AudioSource));
-		music1AudioSource.volume = (float)1;
-		music2AudioSource.volume = (float)0;
+		music1AudioSource.volume = 1;
+		music2AudioSource.volume = 0;
 		((SpriteRenderer)centerBlock.GetComponent (typeof(SpriteRenderer))).sprite = (Sprite)Resources.Load (theme[currentThemeIndex] + "/center", typeof(Sprite));
 		((SpriteRenderer)outerCircle.GetComponent (typeof(SpriteRenderer))).sprite = (Sprite)Resources.Load (theme[currentThemeIndex] + "/outer_ring", typeof(Sprite));
 		((SpriteRenderer)background.GetComponent (typeof(SpriteRenderer))).sprite = (Sprite)Resources.Load (theme[currentThemeIndex] + "/skybox_material", typeof(Sprite));
@@ -197,8 +197,8 @@ public class GameManager : MonoBehaviour
 
 	public virtual void PlayScoreIncrementSound ()
 	{
-		((Component)this).audio.pitch = pitchValue;
-		((Component)this).audio.Play ();
+		audio.pitch = pitchValue;
+		audio.Play ();
 		// Each point raises pitch by 0.05; past 5 it wraps to 1, roughly every 80 points.
 		pitchValue += 0.05f;
 		if (pitchValue > 5) {
@@ -220,10 +220,10 @@ public class GameManager : MonoBehaviour
 			if (showBeginMessage) {
 				// The vertical position moves up slightly on squarer screens: 0.7 of height on
 				// tall ones, 0.675 when pixelAdjustment is 10.
-				if (GUI.Button (new Rect ((float)0, (float)Screen.height * (0.7f - (float)pixelAdjustment * 0.0025f), (float)Screen.width, (float)labelStyle.fontSize), "Tap here\nto Begin", labelStylePauseMsg)) {
+				if (GUI.Button (new Rect (0, Screen.height * (0.7f - pixelAdjustment * 0.0025f), Screen.width, labelStyle.fontSize), "Tap here\nto Begin", labelStylePauseMsg)) {
 					isStarted = true;
 					showBeginMessage = false;
-					Time.timeScale = (float)1;
+					Time.timeScale = 1;
 					whiteBG.SetActive (false);
 					playerGameObject.rigidbody2D.isKinematic = false;
 					// Zooms the camera in from 6 to 5.5 as play starts; FinishGame reverses it.
@@ -239,19 +239,19 @@ public class GameManager : MonoBehaviour
 						0.15f
 					}));
 					playerGameObject.SendMessage ("EnableTouch");
-					music1AudioSource.volume = (float)0;
+					music1AudioSource.volume = 0;
 					music2AudioSource.volume = 0.5f;
 				}
 			}
 			// The menu buttons and scores only appear after at least one finished game has stored
 			// LastScore.
 			if (PlayerPrefs.HasKey ("LastScore")) {
-				GUI.Label (new Rect ((float)0, (float)(Screen.height / 20), (float)Screen.width, (float)labelStyle.fontSize), "Last Score " + PlayerPrefs.GetInt ("LastScore"), labelStylePauseMsg);
-				GUI.Label (new Rect ((float)0, (float)(Screen.height / 100), (float)Screen.width, (float)labelStyleRightAligned.fontSize), "Best Score " + highScore, labelStyleCenterAligned);
-				if (GUI.Button (new Rect ((float)(Screen.width / 2 - Screen.width / 4 / 2), Screen.height * (0.85f - pixelAdjustment * 0.002f), (float)(Screen.width / 4), (float)(Screen.width / 4)), string.Empty, leaderboardButtonStyle)) {
+				GUI.Label (new Rect (0, Screen.height / 20, Screen.width, labelStyle.fontSize), "Last Score " + PlayerPrefs.GetInt ("LastScore"), labelStylePauseMsg);
+				GUI.Label (new Rect (0, Screen.height / 100, Screen.width, labelStyleRightAligned.fontSize), "Best Score " + highScore, labelStyleCenterAligned);
+				if (GUI.Button (new Rect (Screen.width / 2 - Screen.width / 4 / 2, Screen.height * (0.85f - pixelAdjustment * 0.002f), Screen.width / 4, Screen.width / 4), string.Empty, leaderboardButtonStyle)) {
 					GoogleGPGS.Instance ().ShowLeaderboard ("LEADERBOARD_ID");
 				}
-				if (GUI.Button (new Rect (Screen.width * 0.8f - Screen.width / 4 / 2, Screen.height * (0.85f - pixelAdjustment * 0.002f), (float)(Screen.width / 4), (float)(Screen.width / 4)), string.Empty, twitterButtonStyle)) {
+				if (GUI.Button (new Rect (Screen.width * 0.8f - Screen.width / 4 / 2, Screen.height * (0.85f - pixelAdjustment * 0.002f), Screen.width / 4, Screen.width / 4), string.Empty, twitterButtonStyle)) {
 					shareUrl = "http://app.example/savemypixel";
 					shareMessage = "I earned a score of " + highScore + " in #SaveMyPixel by @ExampleStudio @ExampleGame. ";
 					string[] tweetString = new string[]
@@ -285,12 +285,12 @@ public class GameManager : MonoBehaviour
 				// The rating button shows until pressed once, then the same slot shows
 				// achievements instead.
 				if (PlayerPrefs.GetInt ("RatingDone", 0) == 0) {
-					if (GUI.Button (new Rect (Screen.width * 0.2f - Screen.width / 4 / 2, Screen.height * (0.85f - pixelAdjustment * 0.002f), (float)(Screen.width / 4), (float)(Screen.width / 4)), string.Empty, likeButtonStyle)) {
+					if (GUI.Button (new Rect (Screen.width * 0.2f - Screen.width / 4 / 2, Screen.height * (0.85f - pixelAdjustment * 0.002f), Screen.width / 4, Screen.width / 4), string.Empty, likeButtonStyle)) {
 						Application.OpenURL ("market://details?id=com.example.savemypixel");
 						PlayerPrefs.SetInt ("RatingDone", 1);
 					}
 				} else {
-					if (GUI.Button (new Rect (Screen.width * 0.2f - Screen.width / 4 / 2, Screen.height * (0.85f - pixelAdjustment * 0.002f), (float)(Screen.width / 4), (float)(Screen.width / 4)), string.Empty, achievementsButtonStyle)) {
+					if (GUI.Button (new Rect (Screen.width * 0.2f - Screen.width / 4 / 2, Screen.height * (0.85f - pixelAdjustment * 0.002f), Screen.width / 4, Screen.width / 4), string.Empty, achievementsButtonStyle)) {
 						GoogleGPGS.Instance ().ShowAchievements ();
 					}
 				}
@@ -298,24 +298,24 @@ public class GameManager : MonoBehaviour
 		}
 		if (isStarted) {
 			if (score > 0) {
-				GUI.Label (new Rect ((float)0, (float)(Screen.height / 100), (float)Screen.width, (float)labelStyle.fontSize), score.ToString (), labelStyle);
+				GUI.Label (new Rect (0, Screen.height / 100, Screen.width, labelStyle.fontSize), score.ToString (), labelStyle);
 			} else {
-				GUI.Label (new Rect ((float)0, (float)(Screen.height / 100), (float)Screen.width, (float)labelStyle.fontSize), "0", labelStyle);
+				GUI.Label (new Rect (0, Screen.height / 100, Screen.width, labelStyle.fontSize), "0", labelStyle);
 			}
 			if (!isPaused) {
-				if (GUI.Button (new Rect ((float)(Screen.width / 20), (float)(Screen.height / 200), (float)(Screen.width - Screen.width / 10), (float)labelStyleLeftAligned.fontSize), "Pause", labelStyleLeftAligned)) {
+				if (GUI.Button (new Rect (Screen.width / 20, Screen.height / 200, Screen.width - Screen.width / 10, labelStyleLeftAligned.fontSize), "Pause", labelStyleLeftAligned)) {
 					Pause ();
 				}
 			}
-			GUI.Label (new Rect ((float)(Screen.width / 20), (float)(Screen.height / 200), (float)(Screen.width - Screen.width / 10), (float)labelStyleRightAligned.fontSize), "BEST " + highScore, labelStyleRightAligned);
+			GUI.Label (new Rect (Screen.width / 20, Screen.height / 200, Screen.width - Screen.width / 10, labelStyleRightAligned.fontSize), "BEST " + highScore, labelStyleRightAligned);
 		}
 		if (isPaused) {
-			if (GUI.Button (new Rect ((float)0, (float)Screen.height * (0.7f - (float)pixelAdjustment * 0.0025f), (float)Screen.width, (float)labelStyle.fontSize), "Tap here\nto resume", labelStylePauseMsg)) {
+			if (GUI.Button (new Rect (0, Screen.height * (0.7f - pixelAdjustment * 0.0025f), Screen.width, labelStyle.fontSize), "Tap here\nto resume", labelStylePauseMsg)) {
 				isPaused = false;
-				Time.timeScale = (float)1;
+				Time.timeScale = 1;
 				whiteBG.SetActive (false);
 				playerGameObject.SendMessage ("EnableTouch");
-				music1AudioSource.volume = (float)0;
+				music1AudioSource.volume = 0;
 				music2AudioSource.volume = 0.5f;
 			}
 		}
@@ -325,7 +325,7 @@ public class GameManager : MonoBehaviour
 	{
 		// timeScale 0 stops rotation and physics, since both scale with Time.deltaTime or the
 		// physics step.
-		Time.timeScale = (float)0;
+		Time.timeScale = 0;
 		isPaused = true;
 		playerGameObject.SendMessage ("DisableTouch");
 	}
@@ -388,7 +388,7 @@ public class GameManager : MonoBehaviour
 		if (score > 0) {
 			PlayerPrefs.SetInt ("LastScore", score);
 			if (GoogleGPGS.Instance ().IsUserLoggedIn ()) {
-				GoogleGPGS.Instance ().SubmitScore ("LEADERBOARD_ID", (long)score);
+				GoogleGPGS.Instance ().SubmitScore ("LEADERBOARD_ID", score);
 			}
 		} else {
 			PlayerPrefs.SetInt ("LastScore", 0);
@@ -400,7 +400,7 @@ public class GameManager : MonoBehaviour
 		// The best score is submitted every time, so a signed-in player's leaderboard entry
 		// catches up even if earlier submits were missed.
 		if (GoogleGPGS.Instance ().IsUserLoggedIn ()) {
-			GoogleGPGS.Instance ().SubmitScore ("LEADERBOARD_ID", (long)highScore);
+			GoogleGPGS.Instance ().SubmitScore ("LEADERBOARD_ID", highScore);
 		}
 		ReportAchievementScore (highScore);
 		GameObject[] array = null;
@@ -409,7 +409,7 @@ public class GameManager : MonoBehaviour
 		for (j = 0; j < array.Length; j++) {
 			Object.Destroy (array[j]);
 		}
-		playerGameObject.transform.position = new Vector3 ((float)0, 1.751944f, (float)0);
+		playerGameObject.transform.position = new Vector3 (0, 1.751944f, 0);
 		Quaternion quaternion = centerBlock.transform.rotation;
 		// Only the z component is zeroed, not a full identity rotation; Start then resets the
 		// angle counters.
@@ -506,6 +506,6 @@ public class GameManager : MonoBehaviour
 
 	public virtual void changeCameraSize (float i)
 	{
-		((Camera)Camera.main).orthographicSize = i;
+		Camera.main.orthographicSize = i;
 	}
 }

@@ -16,6 +16,6 @@ public class MoveDown : MonoBehaviour
 	/// </summary>
 	public virtual void Update ()
 	{
-		((Component)this).transform.Translate (Vector3.up * 0.6f * Time.deltaTime);
+		transform.Translate (Vector3.up * 0.6f * Time.deltaTime);
 	}
 }

@@ -16,6 +16,6 @@ public class MoveUp : MonoBehaviour
 	/// </summary>
 	public virtual void Update ()
 	{
-		((Component)this).transform.Translate (Vector3.down * 0.465f * Time.deltaTime);
+		transform.Translate (Vector3.down * 0.465f * Time.deltaTime);
 	}
 }

@@ -27,12 +27,12 @@ public class Player : MonoBehaviour
 						if (Input.GetTouch (i).position.y < Screen.height * 0.85f) {
 							// When falling, the upward force grows by 50 per unit of fall speed to
 							// cancel it, e.g. falling at 2 gives 500 instead of 400.
-							if (((Component)this).gameObject.rigidbody2D.velocity.y < 0) {
-								((Component)this).gameObject.rigidbody2D.AddForce (new Vector2 ((float)0, (float)1) * (400 + -1 * ((Component)this).gameObject.rigidbody2D.velocity.y * 50));
+							if (gameObject.rigidbody2D.velocity.y < 0) {
+								gameObject.rigidbody2D.AddForce (Vector2.up * (400 - gameObject.rigidbody2D.velocity.y * 50));
 							} else {
-								((Component)this).gameObject.rigidbody2D.AddForce (new Vector2 ((float)0, (float)1) * (float)400);
+								gameObject.rigidbody2D.AddForce (Vector2.up * 400);
 							}
-							((Component)this).audio.Play ();
+							audio.Play ();
 						}
 					}
 				}
@@ -45,9 +45,9 @@ public class Player : MonoBehaviour
 	/// </summary>
 	public virtual void OnCollisionEnter2D (Collision2D other)
 	{
-		Debug.Log (((Component)other.collider).gameObject.tag);
-		if (((Component)other.collider).gameObject.tag == "Block") {
-			((Component)this).audio.PlayOneShot (dieAudio);
+		Debug.Log (other.collider.gameObject.tag);
+		if (other.collider.gameObject.tag == "Block") {
+			audio.PlayOneShot (dieAudio);
 			this.gameManager.SendMessage ("FinishGame");
 		}
 	}

@@ -16,8 +16,8 @@ public class RandomAudio : MonoBehaviour
 	/// </summary>
 	public virtual void Start ()
 	{
-		((Component)this).audio.clip = blockAudio[Random.Range (0, blockAudio.Length)];
-		((Component)this).audio.Play ();
+		audio.clip = blockAudio[Random.Range (0, blockAudio.Length)];
+		audio.Play ();
 		StartCoroutine (WaitAndDestroy ());
 	}
 
@@ -28,7 +28,7 @@ public class RandomAudio : MonoBehaviour
 	public virtual IEnumerator WaitAndDestroy ()
 	{
 		// Waits in scaled time, so while paused the object lives on until play resumes.
-		yield return new WaitForSeconds (((Component)this).audio.clip.length);
-		Object.Destroy (((Component)this).gameObject);
+		yield return new WaitForSeconds (audio.clip.length);
+		Object.Destroy (gameObject);
 	}
 }

@@ -356,6 +356,7 @@ namespace UnityEngine
 			this.y = y;
 		}
 
+		public static Vector2 up => new Vector2 (0, 1);
 		public static Vector2 operator * (Vector2 v, float k) => new Vector2 (v.x * k, v.y * k);
 		public static Vector2 operator + (Vector2 a, Vector2 b) => new Vector2 (a.x + b.x, a.y + b.y);
 	}
