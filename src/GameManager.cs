@@ -212,9 +212,8 @@ public class GameManager : MonoBehaviour
 		string shareMessage;
 		// alpha is kept as 0..100 so the int iTween tween in FinishGame can drive it; GUI needs
 		// 0..1.
-		float num = alpha / 100f;
 		Color color = GUI.color;
-		color.a = num;
+		color.a = alpha / 100f;
 		GUI.color = color;
 		if (!isStarted) {
 			if (showBeginMessage) {
@@ -403,10 +402,8 @@ public class GameManager : MonoBehaviour
 			GoogleGPGS.Instance ().SubmitScore ("LEADERBOARD_ID", highScore);
 		}
 		ReportAchievementScore (highScore);
-		GameObject[] array = null;
-		array = GameObject.FindGameObjectsWithTag ("Block");
-		int j;
-		for (j = 0; j < array.Length; j++) {
+		GameObject[] array = GameObject.FindGameObjectsWithTag ("Block");
+		for (int j = 0; j < array.Length; j++) {
 			Object.Destroy (array[j]);
 		}
 		playerGameObject.transform.position = new Vector3 (0, 1.751944f, 0);
