@@ -129,7 +129,7 @@ public class GameManager : MonoBehaviour
 		if (localAngleIncrement == 0) {
 			if (centerBlock.transform.localEulerAngles.z > 0) {
 				if (centerBlock.transform.localEulerAngles.z < 90) {
-					GenetateNewBlock ();
+					GenerateNewBlock ();
 					nextAngleToCheck += 90;
 					localAngleIncrement += 90;
 					score++;
@@ -140,7 +140,7 @@ public class GameManager : MonoBehaviour
 			// previousAngle adds 360 per finished lap so the wrapped euler angle compares against
 			// the ever-growing nextAngleToCheck, e.g. lap 2 at z 95 gives 455 > 450.
 			if (centerBlock.transform.localEulerAngles.z + previousAngle > nextAngleToCheck) {
-				GenetateNewBlock ();
+				GenerateNewBlock ();
 				nextAngleToCheck += 90;
 				localAngleIncrement += 90;
 				score++;
@@ -329,22 +329,21 @@ public class GameManager : MonoBehaviour
 		playerGameObject.SendMessage ("DisableTouch");
 	}
 
-	public virtual void GenetateNewBlock ()
+	public virtual void GenerateNewBlock ()
 	{
 		// Picks a random prefab and parents it to the rotating block so it turns with it.
-		GameObject gameObject = blocks[Random.Range (0, blocks.Length)];
-		GameObject gameObject2 = (GameObject)Object.Instantiate (gameObject);
-		gameObject2.transform.parent = this.centerBlock.transform;
+		GameObject block = (GameObject)Object.Instantiate (blocks[Random.Range (0, blocks.Length)]);
+		block.transform.parent = this.centerBlock.transform;
 		// Only these prefabs get the themed triangle sprite; names carry the "(Clone)" suffix
 		// Instantiate adds.
-		if (gameObject2.name == "spike_bottom(Clone)" || gameObject2.name == "spikes_bottom_2(Clone)" || gameObject2.name == "spikes_bottom_3(Clone)" || gameObject2.name == "spikes_upper_3(Clone)" || gameObject2.name == "spikes_upper_4(Clone)" || gameObject2.name == "spikes_upper_5(Clone)" || gameObject2.name == "spikes_upper_6(Clone)") {
-			if (gameObject2.transform.childCount > 0) {
-				for (int i = 0; i < gameObject2.transform.childCount; i++) {
-					Transform child = gameObject2.transform.GetChild (i);
+		if (block.name == "spike_bottom(Clone)" || block.name == "spikes_bottom_2(Clone)" || block.name == "spikes_bottom_3(Clone)" || block.name == "spikes_upper_3(Clone)" || block.name == "spikes_upper_4(Clone)" || block.name == "spikes_upper_5(Clone)" || block.name == "spikes_upper_6(Clone)") {
+			if (block.transform.childCount > 0) {
+				for (int i = 0; i < block.transform.childCount; i++) {
+					Transform child = block.transform.GetChild (i);
 					((SpriteRenderer)child.gameObject.GetComponent (typeof(SpriteRenderer))).sprite = (Sprite)Resources.Load (theme[currentThemeIndex] + "/triangle", typeof(Sprite));
 				}
 			} else {
-				((SpriteRenderer)gameObject2.GetComponent (typeof(SpriteRenderer))).sprite = (Sprite)Resources.Load (theme[currentThemeIndex] + "/triangle", typeof(Sprite));
+				((SpriteRenderer)block.GetComponent (typeof(SpriteRenderer))).sprite = (Sprite)Resources.Load (theme[currentThemeIndex] + "/triangle", typeof(Sprite));
 			}
 		}
 		Object.Instantiate (randomAudio);
@@ -356,7 +355,7 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	public virtual void FinishGame ()
 	{
-		StartCoroutine (StopEveryplayRecording ());
+		StartCoroutine (ShowBeginMessageAfterASecond ());
 		playerGameObject.rigidbody2D.isKinematic = true;
 		whiteBG.SetActive (true);
 		// Fades the GUI back in from 0 to 100 while the white background shows.
@@ -416,10 +415,9 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Despite the name, it only re-shows the begin button one second after game over, so a dying
-	/// tap cannot restart at once.
+	/// Re-shows the begin button one second after game over, so a dying tap cannot restart at once.
 	/// </summary>
-	public virtual IEnumerator StopEveryplayRecording ()
+	public virtual IEnumerator ShowBeginMessageAfterASecond ()
 	{
 		yield return new WaitForSeconds (1);
 		showBeginMessage = true;
